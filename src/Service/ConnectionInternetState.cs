@@ -1,0 +1,18 @@
+using System;
+
+namespace Perfect.Service
+{
+    /// <summary>
+    /// Cờ trạng thái kết nối mà InternetGetConnectedState của wininet trả về.
+    /// </summary>
+    [Flags]
+    public enum ConnectionInternetState
+    {
+        INTERNET_CONNECTION_MODEM = 0x01,
+        INTERNET_CONNECTION_LAN = 0x02,
+        INTERNET_CONNECTION_PROXY = 0x04,
+        INTERNET_RAS_INSTALLED = 0x10,
+        INTERNET_CONNECTION_OFFLINE = 0x20,
+        INTERNET_CONNECTION_CONFIGURED = 0x40
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
+using Perfect.Service;
+using Xunit;
+
+namespace Security.Tests
+{
+    public class ZipTests : IDisposable
+    {
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "security-zip-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_Data;
+
+        public ZipTests()
+        {
+            m_Data = Path.Combine(m_Folder, "data");
+            Directory.CreateDirectory(Path.Combine(m_Data, "sub"));
+            File.WriteAllText(Path.Combine(m_Data, "a.txt"), new string('a', 3000));
+            File.WriteAllText(Path.Combine(m_Data, "sub", "b.log"), new string('b', 5000));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_Folder, true);
+        }
+
+        [Fact]
+        public void CompressFolder_InMemory_DecompressesToTheSameFiles()
+        {
+            string output = Path.Combine(m_Folder, "out");
+
+            MyUtil.DecompressFolder(MyUtil.CompressFolder(m_Data), output);
+
+            Assert.Equal(new string('a', 3000), File.ReadAllText(Path.Combine(output, "a.txt")));
+            Assert.Equal(new string('b', 5000), File.ReadAllText(Path.Combine(output, "sub", "b.log")));
+        }
+
+        [Fact]
+        public void CompressFolder_TakesOnlyFilteredFiles_AndDecompressRestoresThem()
+        {
+            string zip = Path.Combine(m_Folder, "filtered.zip");
+            string output = Path.Combine(m_Folder, "out");
+
+            Assert.EndsWith("ms", MyUtil.CompressFolder(m_Data, zip, "*.txt"));
+            Assert.EndsWith("ms", MyUtil.Decompress(zip, output));
+
+            Assert.Equal(new string('a', 3000), File.ReadAllText(Path.Combine(output, "a.txt")));
+            Assert.False(File.Exists(Path.Combine(output, "sub", "b.log")));
+        }
+
+        [Fact]
+        public void EntriesPointingOutsideTheDestination_AreRefused()
+        {
+            string zip = Path.Combine(m_Folder, "evil.zip");
+            using (ZipOutputStream stream = new ZipOutputStream(File.Create(zip)))
+            {
+                stream.NameTransform = null;
+                stream.PutNextEntry(new ZipEntry("../evil.txt"));
+                stream.Write(new byte[] { 1, 2, 3 }, 0, 3);
+            }
+            string output = Path.Combine(m_Folder, "out");
+            List<string> failures = new List<string>();
+            MyUtil.UnzipFailEventHander onFail = (sender, message) => failures.Add(message);
+
+            Assert.Throws<InvalidDataException>(() => MyUtil.DecompressFolder(File.ReadAllBytes(zip), output));
+            Assert.Throws<InvalidDataException>(() => MyUtil.Decompress(zip, output));
+            MyUtil.UnzipFail += onFail;
+            try
+            {
+                Assert.Equal("", MyUtil.Unzipfile(zip, output));
+            }
+            finally
+            {
+                MyUtil.UnzipFail -= onFail;
+            }
+            Assert.Single(failures);
+            Assert.False(File.Exists(Path.Combine(m_Folder, "evil.txt")));
+        }
+    }
+}
