@@ -420,8 +420,14 @@ namespace Perfect.ERP
                 {
                     DirectoryInfo DI = new DirectoryInfo(myDocs);
                     DI.Create();
-                    DirectorySecurity DSec = DI.GetAccessControl();
-                    DSec.SetAccessRule(new FileSystemAccessRule(Environment.UserDomainName + "\\" + Environment.UserName, FileSystemRights.FullControl, AccessControlType.Allow));
+                    try
+                    {
+                        DirectorySecurity DSec = DI.GetAccessControl();
+                        DSec.SetAccessRule(new FileSystemAccessRule(Environment.UserDomainName + "\\" + Environment.UserName, FileSystemRights.FullControl, AccessControlType.Allow));
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                    }
                 }
 
                 string TrialFilePath = myDocs + "\\" + m_TrialFile;
@@ -539,7 +545,7 @@ namespace Perfect.ERP
         }
         public bool CheckTrial(int day, string trialfile)
         {
-            if (!string.IsNullOrEmpty(m_ComputerCode))
+            if (string.IsNullOrEmpty(m_ComputerCode))
             {
                 SystemInfoHelper.SetDefault();
                 m_ComputerCode = MyRegister.GenID();
@@ -987,7 +993,7 @@ namespace Perfect.ERP
             {
                 return false;
             }
-            else if (TrialReadFile("Temp.key", m_ComputerCode))
+            else if (!TrialReadFile("Temp.key", m_ComputerCode))
             {
                 return false;
             }
@@ -1008,7 +1014,7 @@ namespace Perfect.ERP
             {
                 return false;
             }
-            else if (ReadFile("Perfect.Lic", m_ComputerCode))
+            else if (!ReadFile("Perfect.Lic", m_ComputerCode))
             {
                 return false;
             }
