@@ -283,14 +283,14 @@ namespace Perfect.Service
                             streamWriter = File.Create(UnzipPath + "\\" + directoryName + "\\" + File_Name);
                             int size = 20480;
                             byte[] data = new byte[20480];
+                            TotalRead = 0;
                             while (true)
                             {
                                 size = s.Read(data, 0, data.Length);
                                 TotalRead += size;
-                                // TotalRead keeps growing across all entries, but the divisor is
-                                // the current entry's size. After a 1000-byte entry, reading 500
-                                // bytes of a second 1000-byte entry reports 150. An entry with a
-                                // size of zero or less reports 100.
+                                // TotalRead counts the bytes read of the current entry, so each
+                                // entry's progress runs from 0 to 100 against its own size. An
+                                // entry with a size of zero or less reports 100.
                                 RaiseUnzipProcessEventHander(theEntry.Size > 0 ? TotalRead * 100 / theEntry.Size : 100);
                                 if (size > 0)
                                 {

@@ -16,8 +16,8 @@ namespace Security.Tests
         {
             m_Data = Path.Combine(m_Folder, "data");
             Directory.CreateDirectory(Path.Combine(m_Data, "sub"));
-            File.WriteAllText(Path.Combine(m_Data, "a.txt"), new string('a', 3000));
-            File.WriteAllText(Path.Combine(m_Data, "sub", "b.log"), new string('b', 5000));
+            File.WriteAllText(Path.Combine(m_Data, "a.txt"), new string('a', 30000));
+            File.WriteAllText(Path.Combine(m_Data, "sub", "b.log"), new string('b', 50000));
         }
 
         public void Dispose()
@@ -32,8 +32,8 @@ namespace Security.Tests
 
             MyUtil.DecompressFolder(MyUtil.CompressFolder(m_Data), output);
 
-            Assert.Equal(new string('a', 3000), File.ReadAllText(Path.Combine(output, "a.txt")));
-            Assert.Equal(new string('b', 5000), File.ReadAllText(Path.Combine(output, "sub", "b.log")));
+            Assert.Equal(new string('a', 30000), File.ReadAllText(Path.Combine(output, "a.txt")));
+            Assert.Equal(new string('b', 50000), File.ReadAllText(Path.Combine(output, "sub", "b.log")));
         }
 
         [Fact]
@@ -45,8 +45,45 @@ namespace Security.Tests
             Assert.EndsWith("ms", MyUtil.CompressFolder(m_Data, zip, "*.txt"));
             Assert.EndsWith("ms", MyUtil.Decompress(zip, output));
 
-            Assert.Equal(new string('a', 3000), File.ReadAllText(Path.Combine(output, "a.txt")));
+            Assert.Equal(new string('a', 30000), File.ReadAllText(Path.Combine(output, "a.txt")));
             Assert.False(File.Exists(Path.Combine(output, "sub", "b.log")));
+        }
+
+        [Fact]
+        public void Unzipfile_ReportsEachEntrysProgressUpTo100()
+        {
+            string output = Path.Combine(m_Folder, "out");
+            List<long> progress = new List<long>();
+            bool completed = false;
+            MyUtil.UnzipProcessEventHander onProcess = (sender, position) => progress.Add(position);
+            MyUtil.UnzipCompleteEventHander onComplete = sender => completed = true;
+
+            MyUtil.ZipFiles(m_Data, "data.zip");
+            MyUtil.UnzipProcess += onProcess;
+            MyUtil.UnzipComplete += onComplete;
+            try
+            {
+                Assert.Equal("b.log", MyUtil.Unzipfile(Path.Combine(m_Data, "data.zip"), output));
+            }
+            finally
+            {
+                MyUtil.UnzipProcess -= onProcess;
+                MyUtil.UnzipComplete -= onComplete;
+            }
+
+            Assert.True(completed);
+            Assert.All(progress, position => Assert.InRange(position, 0, 100));
+            int ends = 0;
+            for (int i = 1; i < progress.Count; i++)
+                if (progress[i] < progress[i - 1])
+                {
+                    Assert.Equal(100, progress[i - 1]);
+                    ends++;
+                }
+            Assert.Equal(1, ends);
+            Assert.Equal(100, progress[progress.Count - 1]);
+            Assert.Equal(new string('a', 30000), File.ReadAllText(Path.Combine(output, "data", "a.txt")));
+            Assert.Equal(new string('b', 50000), File.ReadAllText(Path.Combine(output, "data", "sub", "b.log")));
         }
 
         [Fact]
