@@ -21,6 +21,7 @@ namespace Perfect.Service
         private const int m_HashSize = 32;
         private const int m_Iterations = 10000;
         private const int m_BlockSize = 4096;
+        private const string m_Refused = "Mật khẩu không đúng hoặc file bị hỏng.";
 
         public static void EncryptFile(string inFile, string outFile, string password, CryptoProgressCallBack callBack)
         {
@@ -46,11 +47,11 @@ namespace Perfect.Service
         public static void DecryptFile(string inFile, string outFile, string password, CryptoProgressCallBack callBack)
         {
             byte[] data = File.ReadAllBytes(inFile);
+            if (data.Length < m_SaltSize)
+                throw new CryptoHelpException(m_Refused);
             byte[] plain;
             try
             {
-                if (data.Length < m_SaltSize)
-                    throw new CryptographicException();
                 using (Aes aes = CreateAes(password, data.Take(m_SaltSize).ToArray()))
                 using (MemoryStream buffer = new MemoryStream())
                 {
@@ -61,14 +62,14 @@ namespace Perfect.Service
             }
             catch (CryptographicException)
             {
-                throw new CryptoHelpException("Mật khẩu không đúng hoặc file bị hỏng.");
+                throw new CryptoHelpException(m_Refused);
             }
 
             int length = plain.Length - m_HashSize;
             using (SHA256 sha = SHA256.Create())
             {
                 if (length < 0 || !sha.ComputeHash(plain, 0, length).SequenceEqual(plain.Skip(length)))
-                    throw new CryptoHelpException("Mật khẩu không đúng hoặc file bị hỏng.");
+                    throw new CryptoHelpException(m_Refused);
             }
             using (FileStream output = File.Create(outFile))
                 output.Write(plain, 0, length);

@@ -66,11 +66,15 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void ReadFile_DeletesADamagedLicence()
+        public void ReadFile_DeletesADamagedLicenceOrOneOfAnotherMachine()
         {
             File.WriteAllBytes(m_KeyFile, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20 });
 
             Assert.False(new CODE().ReadFile("Perfect.Lic", CODE.GetComputerCode()));
+            Assert.False(File.Exists(m_KeyFile));
+
+            Assert.True(new CODE().CheckFree());
+            Assert.False(new CODE().ReadFile("Perfect.Lic", "00000000-0000-0000-0000-000000000000"));
             Assert.False(File.Exists(m_KeyFile));
         }
     }
