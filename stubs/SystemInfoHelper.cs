@@ -9,7 +9,7 @@ namespace Perfect.Utils.System2
 {
     public static class SystemInfoHelper
     {
-        private static readonly Func<string>[] m_DefaultFacts =
+        private static readonly Func<string>[] m_Facts =
         {
             () => Environment.MachineName,
             () => Environment.ProcessorCount.ToString(),
@@ -17,11 +17,10 @@ namespace Perfect.Utils.System2
             () => Environment.Is64BitOperatingSystem.ToString(),
             () => File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : ""
         };
-        private static Func<string>[] m_Facts = m_DefaultFacts;
 
+        // The facts read here are fixed, so the default set is always in use: nothing to put back.
         public static void SetDefault()
         {
-            m_Facts = m_DefaultFacts;
         }
 
         public static string GetSoftware(string title)
