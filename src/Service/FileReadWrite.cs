@@ -24,10 +24,16 @@ namespace Perfect.Service
 
             FileStream fs = File.OpenRead(FilePath);
             BinaryReader Reader = new BinaryReader(fs);
-            string Result = Reader.ReadString();
-            Reader.Close();
-            fs.Close();
-            return Result;
+            try
+            {
+                string Result = Reader.ReadString();
+                return Result;
+            }
+            finally
+            {
+                Reader.Close();
+                fs.Close();
+            }
         }
         /// <summary>
         /// Ghi file 
@@ -38,9 +44,15 @@ namespace Perfect.Service
         {
             FileStream fs = File.Create(FilePath, 1024, FileOptions.Encrypted);
             BinaryWriter Writer = new BinaryWriter(fs);
-            Writer.Write(Data);
-            Writer.Close();
-            fs.Close();
+            try
+            {
+                Writer.Write(Data);
+            }
+            finally
+            {
+                Writer.Close();
+                fs.Close();
+            }
         }
 
         /// <summary>
@@ -51,16 +63,21 @@ namespace Perfect.Service
         {
             FileStream fs = File.Create(FilePath);
             BinaryWriter Writer = new BinaryWriter(fs);
-            for (int i = 0; i < 100; i++)
+            try
             {
-                for(int k=0;k<Data.Length;k++)
+                for (int i = 0; i < 100; i++)
                 {
-                    Writer.Write(MyEncryption.Encrypt(Data[k],Data[0],true));
+                    for(int k=0;k<Data.Length;k++)
+                    {
+                        Writer.Write(MyEncryption.Encrypt(Data[k],Data[0],true));
+                    }
                 }
             }
-                
-            Writer.Close();
-            fs.Close();
+            finally
+            {
+                Writer.Close();
+                fs.Close();
+            }
         }
 
         /// <summary>
@@ -70,15 +87,21 @@ namespace Perfect.Service
         {
             FileStream fs = File.Create(FilePath);
             BinaryWriter Writer = new BinaryWriter(fs);
-            for (int i = 0; i < 10; i++)
+            try
             {
-                for (int k = 0; k < Data.Length; k++)
+                for (int i = 0; i < 10; i++)
                 {
-                    Writer.Write(Data[k]);
+                    for (int k = 0; k < Data.Length; k++)
+                    {
+                        Writer.Write(Data[k]);
+                    }
                 }
             }
-            Writer.Close();
-            fs.Close();
+            finally
+            {
+                Writer.Close();
+                fs.Close();
+            }
         }
 
         /// <summary>
@@ -103,9 +126,11 @@ namespace Perfect.Service
             {
                 throw new ArgumentException("File Data is bad");
             }
-
-            Writer.Close();
-            fs.Close();
+            finally
+            {
+                Writer.Close();
+                fs.Close();
+            }
         }
 
         /// <summary>
@@ -125,13 +150,18 @@ namespace Perfect.Service
 
             FileStream fs = File.OpenRead(FilePath);
             BinaryReader Reader = new BinaryReader(fs);
-
-            for (int k = 0; k < Data.Length; k++)
+            try
             {
-                Data[k] = MyEncryption.Decrypt(Reader.ReadString(), Key, true);
+                for (int k = 0; k < Data.Length; k++)
+                {
+                    Data[k] = MyEncryption.Decrypt(Reader.ReadString(), Key, true);
+                }
             }
-            Reader.Close();
-            fs.Close();
+            finally
+            {
+                Reader.Close();
+                fs.Close();
+            }
             return "OK";
         }
 

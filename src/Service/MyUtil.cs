@@ -131,6 +131,8 @@ namespace Perfect.Service
                                 throw new InvalidDataException("Zip entry path is outside the destination folder: " + theEntry.Name);
                             if (!Directory.Exists(Path.GetDirectoryName(tempFilePath)))
                                 Directory.CreateDirectory(Path.GetDirectoryName(tempFilePath));
+                            if (theEntry.IsDirectory)
+                                continue;
                             // The file is deleted first because FileMode.CreateNew throws when the
                             // file already exists.
                             if (File.Exists(tempFilePath))
@@ -178,7 +180,7 @@ namespace Perfect.Service
         public static void ZipFiles(string inputFolderPath, string outputPathAndFile)
         {
             ArrayList ar = GenerateFileList(inputFolderPath); //generate file list
-            int TrimLength = (Directory.GetParent(inputFolderPath)).ToString().Length;
+            int TrimLength = (Directory.GetParent(inputFolderPath)).ToString().TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length;
             // find number of chars to remove from orginal file path
             TrimLength += 1; //remove '\'
             string outPath = inputFolderPath + "\\" + outputPathAndFile;
@@ -203,6 +205,7 @@ namespace Perfect.Service
                     obuffer = new byte[ostream.Length];
                     ostream.Read(obuffer, 0, obuffer.Length);
                     oZipStream.Write(obuffer, 0, obuffer.Length);
+                    ostream.Close();
                 }
             }
             oZipStream.Finish();
@@ -242,13 +245,15 @@ namespace Perfect.Service
         {
             // Progress starts at 0. Any failure raises UnzipFail. A failure inside the entry loop
             // returns "", other failures return the exception message, and success returns the
-            // last entry's file name.
+            // last entry's file name. The archive and the file being written are closed on every
+            // path.
+            ZipInputStream s = null;
+            FileStream streamWriter = null;
             try
             {
                 RaiseUnzipProcessEventHander(0L);
-                ZipInputStream s = new ZipInputStream(File.OpenRead(ZipPath));
+                s = new ZipInputStream(File.OpenRead(ZipPath));
                 ZipEntry theEntry;
-                FileStream streamWriter = null;
                 string ZipPart = "";
                 string File_Name = "";
                 long TotalRead = 0;
@@ -324,6 +329,11 @@ namespace Perfect.Service
                 RaiseUnzipFailEventHander(Err.Message);
                 return Err.Message;
             }
+            finally
+            {
+                if (streamWriter != null) streamWriter.Close();
+                if (s != null) s.Close();
+            }
         }
         #endregion
 
@@ -386,10 +396,10 @@ namespace Perfect.Service
             {
                 zos.SetLevel(9);
                 FileInfo f = new FileInfo(filePath);
-                // The name is the subfolder path relative to rootDir plus the file name, so a file
-                // directly in rootDir becomes "\a.txt". Convert.ToInt32 throws OverflowException
-                // for a file longer than int.MaxValue.
-                ZipEntry entry = new ZipEntry(srcDir.Remove(0, rootDir.Length) + "\\" + f.Name);
+                // The name is the subfolder path relative to rootDir plus the file name, with no
+                // leading separator, so a file directly in rootDir becomes "a.txt".
+                // Convert.ToInt32 throws OverflowException for a file longer than int.MaxValue.
+                ZipEntry entry = new ZipEntry((srcDir.Remove(0, rootDir.Length) + "\\" + f.Name).TrimStart('\\', '/'));
                 FileStream fs = File.OpenRead(filePath);
                 byte[] buffer = new byte[Convert.ToInt32(fs.Length)];
                 fs.Read(buffer, 0, (int)fs.Length);
@@ -428,12 +438,13 @@ namespace Perfect.Service
                     FileInfo fileInfo = new FileInfo(pathToZip);
 
                     if (!Directory.Exists(fileInfo.DirectoryName)) Directory.CreateDirectory(fileInfo.DirectoryName);
+                    if (theEntry.IsDirectory) continue;
                     using (FileStream streamWriter = File.Create(pathToZip))
                     {
                         long size = theEntry.Size;
-                        // The buffer is sized from the entry's declared size. For a size of 0,
-                        // Read returns 0 at once and the file is left empty.
-                        byte[] data = new byte[size];
+                        // The buffer has a fixed size: the declared size is -1 for an entry whose
+                        // sizes follow its data, and may be huge. An empty entry leaves an empty file.
+                        byte[] data = new byte[4096];
                         while (true)
                         {
                             size = s.Read(data, 0, data.Length);
@@ -493,9 +504,14 @@ namespace Perfect.Service
                 {
                     if (!IsInsideFolder(@"C:\Temp\", @"C:\Temp\" + entry.Name))
                         throw new InvalidDataException("Zip entry path is outside the destination folder: " + entry.Name);
+                    if (entry.IsDirectory)
+                    {
+                        Directory.CreateDirectory(@"C:\Temp\" + entry.Name);
+                        continue;
+                    }
                     FileStream fileWriter = File.Create(@"C:\Temp\" + entry.Name);
                     long size = entry.Size;
-                    byte[] data = new byte[size];
+                    byte[] data = new byte[4096];
                     while (true)
                     {
                         size = zis.Read(data, 0, data.Length);

@@ -87,6 +87,67 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void FolderEntries_AreExtractedAsFolders()
+        {
+            Directory.CreateDirectory(Path.Combine(m_Data, "empty"));
+            MyUtil.ZipFiles(m_Data, "data.zip");
+            string zip = Path.Combine(m_Data, "data.zip");
+
+            MyUtil.DecompressFolder(File.ReadAllBytes(zip), Path.Combine(m_Folder, "memory"));
+            MyUtil.Decompress(zip, Path.Combine(m_Folder, "file"));
+
+            foreach (string output in new[] { "memory", "file" })
+            {
+                Assert.True(Directory.Exists(Path.Combine(m_Folder, output, "data", "empty")));
+                Assert.Equal(new string('b', 50000), File.ReadAllText(Path.Combine(m_Folder, output, "data", "sub", "b.log")));
+            }
+        }
+
+        private class UnseekableStream : MemoryStream
+        {
+            public override bool CanSeek { get { return false; } }
+        }
+
+        [Fact]
+        public void Decompress_ReadsEntriesWhoseSizeComesAfterTheData()
+        {
+            string zip = Path.Combine(m_Folder, "streamed.zip");
+            UnseekableStream buffer = new UnseekableStream();
+            using (ZipOutputStream stream = new ZipOutputStream(buffer))
+            {
+                stream.IsStreamOwner = false;
+                stream.PutNextEntry(new ZipEntry("a.txt"));
+                stream.Write(new byte[] { 1, 2, 3 }, 0, 3);
+            }
+            File.WriteAllBytes(zip, buffer.ToArray());
+
+            MyUtil.Decompress(zip, Path.Combine(m_Folder, "out"));
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(m_Folder, "out", "a.txt")));
+        }
+
+        [Fact]
+        public void ZipFiles_OnAFolderUnderTheRoot_KeepsTheFolderName_AndClosesEachFile()
+        {
+            string name = "security-zip-" + Guid.NewGuid().ToString("N");
+            string folder = Path.Combine(Path.GetPathRoot(m_Folder), name);
+            Directory.CreateDirectory(folder);
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
+                MyUtil.ZipFiles(folder, "data.zip");
+
+                using (ZipFile zip = new ZipFile(Path.Combine(folder, "data.zip")))
+                    Assert.Equal(name + "/a.txt", zip[0].Name);
+                File.AppendAllText(Path.Combine(folder, "a.txt"), "a");
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void EntriesPointingOutsideTheDestination_AreRefused()
         {
             string zip = Path.Combine(m_Folder, "evil.zip");
