@@ -441,7 +441,7 @@ namespace Perfect.Service
                     if (theEntry.IsDirectory) continue;
                     using (FileStream streamWriter = File.Create(pathToZip))
                     {
-                        long size = theEntry.Size;
+                        long size;
                         // The buffer has a fixed size: the declared size is -1 for an entry whose
                         // sizes follow its data, and may be huge. An empty entry leaves an empty file.
                         byte[] data = new byte[4096];
@@ -510,7 +510,7 @@ namespace Perfect.Service
                         continue;
                     }
                     FileStream fileWriter = File.Create(@"C:\Temp\" + entry.Name);
-                    long size = entry.Size;
+                    long size;
                     byte[] data = new byte[4096];
                     while (true)
                     {
