@@ -143,7 +143,6 @@ namespace Perfect.ERP
 		//======================================
 		public string Update(string KeyCode, string MachineCode)
 		{
-			string iRes = "";
 			string[] key = {"@KeyCode", "@MachineCode"};
 			object[] value = {KeyCode, MachineCode};
             SqlHelper sqlHelper = new SqlHelper("<ENCRYPTED_CONNECTION_STRING>", "<DB_KEY>", true); 

@@ -26,8 +26,7 @@ namespace Perfect.Service
             BinaryReader Reader = new BinaryReader(fs);
             try
             {
-                string Result = Reader.ReadString();
-                return Result;
+                return Reader.ReadString();
             }
             finally
             {
