@@ -180,14 +180,14 @@ namespace Perfect.Service
         public static void ZipFiles(string inputFolderPath, string outputPathAndFile)
         {
             ArrayList ar = GenerateFileList(inputFolderPath); //generate file list
-            int TrimLength = (Directory.GetParent(inputFolderPath)).ToString().TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length;
+            int TrimLength = Directory.GetParent(inputFolderPath).ToString().TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length;
             // find number of chars to remove from orginal file path
             TrimLength += 1; //remove '\'
             string outPath = inputFolderPath + "\\" + outputPathAndFile;
             FileStream ostream;
             byte[] obuffer;
 
-            ICSharpCode.SharpZipLib.Zip.ZipOutputStream oZipStream = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(outPath)); // create zip stream
+            ZipOutputStream oZipStream = new ZipOutputStream(File.Create(outPath)); // create zip stream
 
             oZipStream.SetLevel(9); // maximum compression
 
@@ -254,13 +254,11 @@ namespace Perfect.Service
                 RaiseUnzipProcessEventHander(0L);
                 s = new ZipInputStream(File.OpenRead(ZipPath));
                 ZipEntry theEntry;
-                string ZipPart = "";
                 string File_Name = "";
                 long TotalRead = 0;
                 while ((theEntry = s.GetNextEntry()) != null) //giải nén các file
                 {
                     string directoryName = "";
-                    string pathToZip = "";
                     try
                     {
                         // Applies the same outside-the-folder check, with paths joined by
@@ -384,8 +382,7 @@ namespace Perfect.Service
 
             DateTime eTime = DateTime.Now;
             TimeSpan sValue = eTime - sTime;
-            string compressTime = sValue.TotalMilliseconds.ToString("F") + "ms";
-            return compressTime;
+            return sValue.TotalMilliseconds.ToString("F") + "ms";
         }
 
         public static void AddFilesFoldersToZip(string srcDir, string rootDir, string filter, ref ZipOutputStream zos)
@@ -441,7 +438,7 @@ namespace Perfect.Service
                     if (theEntry.IsDirectory) continue;
                     using (FileStream streamWriter = File.Create(pathToZip))
                     {
-                        long size;
+                        int size;
                         // The buffer has a fixed size: the declared size is -1 for an entry whose
                         // sizes follow its data, and may be huge. An empty entry leaves an empty file.
                         byte[] data = new byte[4096];
@@ -449,7 +446,7 @@ namespace Perfect.Service
                         {
                             size = s.Read(data, 0, data.Length);
                             if (size > 0)
-                                streamWriter.Write(data, 0, (int)size);
+                                streamWriter.Write(data, 0, size);
                             else
                                 break;
                         }
@@ -462,8 +459,7 @@ namespace Perfect.Service
 
             DateTime eTime = DateTime.Now;
             TimeSpan sValue = eTime - sTime;
-            string decompressTime = sValue.TotalMilliseconds.ToString("F") + "ms";
-            return decompressTime;
+            return sValue.TotalMilliseconds.ToString("F") + "ms";
         }
         #endregion
 
@@ -510,13 +506,13 @@ namespace Perfect.Service
                         continue;
                     }
                     FileStream fileWriter = File.Create(@"C:\Temp\" + entry.Name);
-                    long size;
+                    int size;
                     byte[] data = new byte[4096];
                     while (true)
                     {
                         size = zis.Read(data, 0, data.Length);
                         if (size > 0)
-                            fileWriter.Write(data, 0, (int)size);
+                            fileWriter.Write(data, 0, size);
                         else
                             break;
                     }
