@@ -1,6 +1,6 @@
 // Stand-in for the maker's Perfect.Data.Helper.SqlHelper and the vendor's licence database behind
 // it (SQL Server, which is not here). It always refuses: Check gives false, Open and ExecuteNonQuery
-// a refusal text, ExecuteReader null. The connection text it is given is kept, never decoded.
+// a refusal text, ExecuteReader null. The connection text it is given is never read or decoded.
 using System.Data.SqlClient;
 
 namespace Perfect.Data.Helper
@@ -8,11 +8,9 @@ namespace Perfect.Data.Helper
     public class SqlHelper
     {
         private const string m_Refusal = "Không kết nối được cơ sở dữ liệu bản quyền.";
-        private readonly string m_Connection;
 
         public SqlHelper(string connection, string key, bool encrypted)
         {
-            m_Connection = connection;
         }
 
         public bool Check(bool encrypted)
